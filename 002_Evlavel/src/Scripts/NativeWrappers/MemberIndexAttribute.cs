@@ -1,0 +1,11 @@
+using System;
+
+namespace Evlavel.Scripts.NativeWrappers
+{
+    /// <summary>
+    /// Marker attribute with no data; only its presence can matter.
+    /// </summary>
+    public class MemberIndexAttribute: Attribute
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace System.Runtime.CompilerServices {
+    using System;
+
+    /// <summary>
+    /// Required for net45 (https://github.com/dotnet/roslyn/issues/19326).
+    /// </summary>
+    internal sealed class IsReadOnlyAttribute : Attribute {}
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Evlavel
+{
+    /// <summary>
+    /// Runs async operations one after another; calls made while one is running are queued and run
+    /// in arrival order.
+    /// </summary>
+    public class TaskSequence
+    {
+        private bool working;
+
+        public bool Working => working;
+
+        private class Item
+        {
+            public TaskCompletionSource<object> tsc;
+            public Func<Task> Task { get; set; }
+        }
+
+        private readonly Queue<Item> queue = new Queue<Item>();
+
+        /// <summary>
+        /// The first call's task is returned directly, so its exceptions reach the caller; queued
+        /// tasks swallow them.
+        /// </summary>
+        public Task DoInSequence(Func<Task> task)
+        {
+            lock (queue)
+            {
+                if (working)
+                {
+                    var item = new Item
+                    {
+                        Task = task,
+                        tsc = new TaskCompletionSource<object>(),
+                    };
+                    queue.Enqueue(item);
+                    return item.tsc.Task;
+                }
+                working = true;
+            }
+
+            var operationTask = task();
+#pragma warning disable 4014
+            // Drains the queue only after the first operation ends, whatever its outcome.
+            operationTask.ContinueWith(t =>
+            {
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        Item queueItem;
+                        lock (queue)
+                        {
+                            if (queue.Any())
+                                queueItem = queue.Dequeue();
+                            else
+                            {
+                                // Cleared under the lock in the same step as finding the queue
+                                // empty, so a new call either enqueues or starts work, never both.
+                                working = false;
+                                return;
+                            }
+                        }
+                        try
+                        {
+                            await queueItem.Task();
+                        }
+                        catch
+                        {
+                        }
+                        // Queued tasks always complete successfully, even when their operation
+                        // threw.
+                        queueItem.tsc.SetResult(null);
+                    }
+                });
+            });
+#pragma warning restore 4014
+
+            return operationTask;
+        }
+    }
+}
