@@ -40,7 +40,7 @@ namespace Evlavel
         /// Difference of two points is a Vector, and a point plus a vector is a point.
         /// </summary>
         public static Vector operator -(in Point a, in Point b) => new Vector(a.X - b.X, a.Y - b.Y);
-        public static Vector operator +(in Point a, in Vector b) => new Vector(a.X + b.X, a.Y + b.Y);
+        public static Point operator +(in Point a, in Vector b) => new Point(a.X + b.X, a.Y + b.Y);
         public static Point operator *(in Point a, in double scale) => new Point(a.X * scale, a.Y * scale);
 
         public override string ToString() => $"X={X}, Y={Y}";

@@ -34,5 +34,15 @@ namespace Evlavel.Docs.Analysis
         public IValueDefinition Geometry { get { return null; } }
 
         public string[] ReferenceTypes { get; }
+
+        public ModelItemValue[] ImpliedItems(ItemAssembly assembly)
+        {
+            return null;
+        }
+
+        public object SpecialGeometry(ModelItemValue item)
+        {
+            return null;
+        }
     }
 }

@@ -33,5 +33,15 @@ namespace Evlavel.Docs.Analysis
         public IValueDefinition Geometry { get; }
 
         public string[] ReferenceTypes { get; }
+
+        public ModelItemValue[] ImpliedItems(ItemAssembly assembly)
+        {
+            return null;
+        }
+
+        public object SpecialGeometry(ModelItemValue item)
+        {
+            return null;
+        }
     }
 }
