@@ -1,3 +1,4 @@
+using Evlavel;
 using Evlavel.Scripts;
 using Evlavel.Library.Bundling;
 using Evlavel.Scripts.NativeWrappers;
