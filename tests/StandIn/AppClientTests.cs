@@ -36,10 +36,24 @@ namespace Evlavel.Tests.StandIn
         [Fact]
         public void EvaluateAnswersWithVariablesAndThrowsOnAnError()
         {
-            var vars = new Dictionary<string, object> { ["P"] = Number(2.5, "kPa") };
-            var value = Assert.IsType<RawValueInfo>(AppClient.Evaluate(null, "P", vars, new List<string>()));
-            Assert.Equal("2.5 kPa", value.ToString());
+            var vars = new Dictionary<string, object> { ["P"] = Number(101.325, "kPa") };
+            var value = Assert.IsType<RawValueInfo>(AppClient.Evaluate(null, "Steam.Tsat_P(P)", vars, new List<string>()));
+            Assert.Equal(("number", "K"), (value.Type, value.Unit));
+            Assert.Equal(373.12, value.Magnitude, 2);
             Assert.Throws<InvalidOperationException>(() => AppClient.Evaluate(null, "Nothing.Here(P)", vars, null));
+            Assert.Throws<InvalidOperationException>(() => AppClient.Evaluate(null, "Steam.Psat_T(700 K)", vars, null));
+            Assert.Throws<InvalidOperationException>(() => AppClient.Evaluate(null, "Psychro.State_Tdry_Tdew(25 C, 30 C)", vars, null));
+        }
+
+        [Fact]
+        public void PlugInModulesAnswerThroughTheApp()
+        {
+            var wetBulb = Assert.IsType<RawValueInfo>(AppClient.Evaluate(null, "Psychro.State_Tdry_RelHum(25 C, 0.5).T_wet", null, null));
+            Assert.Equal(17.89, wetBulb.Magnitude, 2);
+            var itemTypes = Assert.IsType<string>(AppClient.Evaluate(null, "StructuralAnalysis.ItemTypes", null, null));
+            Assert.Equal(10, itemTypes.Split('\n').Length);
+            Assert.Contains("[node, Node]", itemTypes);
+            Assert.EndsWith("[case, Model case]", itemTypes);
         }
 
         [Fact]
