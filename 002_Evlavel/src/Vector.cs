@@ -14,7 +14,5 @@ namespace Evlavel
         }
         public double X { get; }
         public double Y { get; }
-
-        public override string ToString() => $"X={X}, Y={Y}";
     }
 }

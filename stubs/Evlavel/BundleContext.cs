@@ -1,7 +1,6 @@
 // Part of the Evlavel app's stand-in (see Program.cs): the host's bundle context, with the plain
 // numbers, units, texts and script objects that the plug-in builds through it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -58,17 +57,13 @@ namespace EvlavelApp
         {
             if (target is ScriptObject scriptObject && scriptObject.Fields.TryGetValue(member, out var field))
                 return field;
-            if (target is IDictionary dictionary && dictionary.Contains(member))
-                return dictionary[member];
-            var type = target as Type ?? target.GetType();
-            var flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
-            var property = type.GetProperty(member, flags);
+            var property = target.GetType().GetProperty(member);
             if (property != null)
-                return property.GetValue(target is Type ? null : target);
-            var fieldInfo = type.GetField(member, flags);
+                return property.GetValue(target);
+            var fieldInfo = target.GetType().GetField(member);
             if (fieldInfo != null)
-                return fieldInfo.GetValue(target is Type ? null : target);
-            throw new MissingMemberException($"'{member}' is not a member of {type.Name}");
+                return fieldInfo.GetValue(target);
+            throw new MissingMemberException($"'{member}' is not a member of {target.GetType().Name}");
         }
 
         public ITextPlaceholder GetTextToTranslate(string preTranslatedText) => new Text(preTranslatedText);
