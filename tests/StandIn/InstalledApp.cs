@@ -25,7 +25,11 @@ namespace Evlavel.Tests.StandIn
         }
 
         public Process[] StartedApps() => Process.GetProcessesByName("Evlavel.exe")
-            .Where(p => { try { return p.MainModule.FileName.StartsWith(home); } catch (InvalidOperationException) { return false; } })
+            .Where(p =>
+            {
+                try { return p.MainModule?.FileName?.StartsWith(home) == true; }
+                catch (Exception e) when (e is InvalidOperationException || e is System.ComponentModel.Win32Exception) { return false; }
+            })
             .ToArray();
 
         public void Dispose()
