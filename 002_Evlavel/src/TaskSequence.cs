@@ -24,8 +24,8 @@ namespace Evlavel
         private readonly Queue<Item> queue = new Queue<Item>();
 
         /// <summary>
-        /// The first call's task is returned directly, so its exceptions reach the caller; queued
-        /// tasks swallow them.
+        /// The first call's task is returned directly, so its exceptions reach the caller; a queued
+        /// call's task fails with its operation's exception.
         /// </summary>
         public Task DoInSequence(Func<Task> task)
         {
@@ -44,7 +44,15 @@ namespace Evlavel
                 working = true;
             }
 
-            var operationTask = task();
+            Task operationTask;
+            try
+            {
+                operationTask = task();
+            }
+            catch (Exception e)
+            {
+                operationTask = Task.FromException(e);
+            }
 #pragma warning disable 4014
             // Drains the queue only after the first operation ends, whatever its outcome.
             operationTask.ContinueWith(t =>
@@ -69,13 +77,12 @@ namespace Evlavel
                         try
                         {
                             await queueItem.Task();
+                            queueItem.tsc.SetResult(null);
                         }
-                        catch
+                        catch (Exception e)
                         {
+                            queueItem.tsc.SetException(e);
                         }
-                        // Queued tasks always complete successfully, even when their operation
-                        // threw.
-                        queueItem.tsc.SetResult(null);
                     }
                 });
             });

@@ -42,9 +42,12 @@ namespace Evlavel.Tests.Sdk
         }
 
         [Fact]
-        public async Task TaskSequenceRunsInCallOrderAndCompletesAThrowingQueuedOne()
+        public async Task TaskSequenceRunsInCallOrderAndPassesOnFailures()
         {
             var sequence = new TaskSequence();
+            var thrown = sequence.DoInSequence(() => throw new InvalidOperationException());
+            await Assert.ThrowsAsync<InvalidOperationException>(() => thrown);
+            await sequence.DoInSequence(() => Task.CompletedTask).WaitAsync(TimeSpan.FromSeconds(10));
             var log = new List<int>();
             var gate = new TaskCompletionSource<object>();
             var first = sequence.DoInSequence(async () => { await gate.Task; log.Add(1); });
@@ -53,7 +56,8 @@ namespace Evlavel.Tests.Sdk
             Assert.True(sequence.Working);
             Assert.Empty(log);
             gate.SetResult(null);
-            await Task.WhenAll(first, failing, third).WaitAsync(TimeSpan.FromSeconds(10));
+            await Task.WhenAll(first, third).WaitAsync(TimeSpan.FromSeconds(10));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => failing);
             Assert.Equal(new[] { 1, 2, 3 }, log);
         }
 
