@@ -252,8 +252,8 @@ namespace Evlavel
 				{
 					var session = new AppClientRunSession(id);
 					// The loop runs in the background; Close must be called to end it and send
-					// exit to the app.
-					Task.Run(session.RunLoop);
+					// exit to the app. If it fails, the session's pending and later scripts fail too.
+					Task.Run(session.RunLoop).ContinueWith(t => session.Fail(t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
 					return session;
 				}
 			}

@@ -17,6 +17,8 @@ namespace Evlavel
 		/// </summary>
 		private TaskCompletionSource<object> requestAvailable = new TaskCompletionSource<object>();
 		private readonly Queue<RequestInfo> requestQueue = new Queue<RequestInfo>();
+		private RequestInfo sending;
+		private Exception failure;
 
 		public bool IsOpen { get; private set; } = true;
 
@@ -38,7 +40,7 @@ namespace Evlavel
 				pipeClient.Connect(10000);
 				while (IsOpen)
 				{
-					var request = await GetNextRequest();
+					var request = sending = await GetNextRequest();
 					// Close completes the wait and makes the request null, so IsOpen must be
 					// checked again before using it.
 					if (!IsOpen) break;
@@ -72,6 +74,8 @@ namespace Evlavel
 			TaskCompletionSource<object> available = null;
 			lock (requestQueue)
 			{
+				if (failure != null)
+					return Task.FromException<PipeResponse>(failure);
 				requestQueue.Enqueue(requestInfo);
 				available = requestAvailable;
 				requestAvailable = new TaskCompletionSource<object>();
@@ -103,6 +107,22 @@ namespace Evlavel
 		{
 			IsOpen = false;
 			requestAvailable.TrySetResult(null);
+		}
+
+		/// <summary>
+		/// Called when RunLoop fails: the request being sent, those queued and those made later
+		/// fail with its exception.
+		/// </summary>
+		internal void Fail(Exception error)
+		{
+			lock (requestQueue)
+			{
+				failure = error;
+				IsOpen = false;
+				sending?.Response.TrySetException(error);
+				while (requestQueue.Count > 0)
+					requestQueue.Dequeue().Response.TrySetException(error);
+			}
 		}
 
 		private class RequestInfo

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -66,6 +67,20 @@ namespace Evlavel.Tests.StandIn
             Assert.Equal("300 K", (await second.WaitAsync(TimeSpan.FromSeconds(10))).ToString());
             session.Close();
             Assert.False(session.IsOpen);
+        }
+
+        [Fact]
+        public async Task RunSessionFailsItsScriptsOnceTheAppIsGone()
+        {
+            var session = AppClient.StartRunSession();
+            await session.ExecuteAsync("1 K").WaitAsync(TimeSpan.FromSeconds(10));
+            foreach (var process in app.StartedApps())
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+            await Assert.ThrowsAnyAsync<IOException>(() => session.ExecuteAsync("2 K").WaitAsync(TimeSpan.FromSeconds(10)));
+            await Assert.ThrowsAnyAsync<IOException>(() => session.ExecuteAsync("3 K").WaitAsync(TimeSpan.FromSeconds(10)));
         }
     }
 }
