@@ -263,7 +263,7 @@ namespace MelroLor.Thermo
             stmprop.Tph(P.ToDoubleOrThrow(pressureUnit), h.ToDoubleOrThrow(specificEnthalpyUnit), ref stat, 0);
             // Quality is dimensionless and gets a null unit, so none of the branches in Adjusted
             // match and it is returned unchanged. Adjusted is still called for its stat check.
-            return Adjusted(Context.Number(stmprop.state.x, (IUnit)null), P.Unit, stat, stmprop);
+            return Adjusted(Context.Number(stmprop.state.x, null), P.Unit, stat, stmprop);
         }
 
         [ScriptAccess]
@@ -274,7 +274,7 @@ namespace MelroLor.Thermo
             int stat = 0;
             // As in x_P_h, the solve by entropy fills stmprop.state before x is read.
             stmprop.Tps(P.ToDoubleOrThrow(pressureUnit), s.ToDoubleOrThrow(specificEntropyUnit), ref stat, 0);
-            return Adjusted(Context.Number(stmprop.state.x, (IUnit)null), P.Unit, stat, stmprop);
+            return Adjusted(Context.Number(stmprop.state.x, null), P.Unit, stat, stmprop);
         }
 
         /// <summary>
